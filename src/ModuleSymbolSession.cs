@@ -1,0 +1,56 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace StandaloneSymbolParser
+{
+	public partial class ModuleSymbolSession : IDisposable
+	{
+		unsafe private IDiaSession* SessionPtr;
+		private ModuleInfo ModInfo = null;
+
+		public ModuleInfo ModuleInformation
+		{
+			get
+			{
+				return ModInfo;
+			}
+		}
+
+		/// <summary>
+		/// Releases the session and stops finalization, so 卸除 is not run a second time by a
+		/// finalizer.
+		/// </summary>
+		private void __Dispose()
+		{
+			卸除();
+			System.GC.SuppressFinalize(this);
+		}
+
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] Boolean disposing)
+		{
+			if ( disposing )
+			{
+				__Dispose();
+			}
+			else
+			{
+				卸除();
+			}
+		}
+
+		#region IDisposable 成员
+
+		
+		/// <summary>
+		/// Suppressing finalization twice is harmless; the call is repeated after __Dispose.
+		/// </summary>
+		public void Dispose()
+		{		
+			Dispose(true);
+			System.GC.SuppressFinalize(this);
+		}
+
+		#endregion
+	}
+	
+}
