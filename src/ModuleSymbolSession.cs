@@ -8,6 +8,32 @@ namespace StandaloneSymbolParser
 		unsafe private IDiaSession* SessionPtr;
 		private ModuleInfo ModInfo = null;
 
+		unsafe public ModuleSymbolSession(IDiaSession* Session, ModuleInfo Module)
+		{
+			SessionPtr = Session;
+			ModInfo = Module;
+		}
+
+		~ModuleSymbolSession()
+		{
+			Dispose(false);
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		unsafe public Boolean GetSymbolInformation(UInt64 Address, ref String OutFileName, ref String OutFunction, ref Int32 OutLineNumber)
+		{
+			return SessionPtr != null && SessionPtr->findSymbolByVA(Address, ref OutFileName, ref OutFunction, ref OutLineNumber);
+		}
+
+		unsafe private void 卸除()
+		{
+			if ( SessionPtr != null )
+			{
+				SessionPtr->Release();
+				SessionPtr = null;
+			}
+		}
+
 		public ModuleInfo ModuleInformation
 		{
 			get

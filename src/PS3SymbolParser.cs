@@ -28,9 +28,51 @@ namespace StandaloneSymbolParser
 			GC.SuppressFinalize(this);
 		}
 
+		unsafe private static void DeleteCommandLineWrapper(FCommandLineWrapper* CmdLine)
+		{
+			CmdLine->Stop();
+			Marshal.FreeHGlobal((IntPtr)CmdLine);
+		}
+
+		// Stops the tool; the wrapper stays for RelAddrToSym to free.
+		unsafe private static void 释放源文件管理器(FCommandLineWrapper* CmdLine)
+		{
+			if ( CmdLine != null )
+			{
+				CmdLine->Stop();
+			}
+		}
+
+		// A PS3 program is one ELF, so Modules is not used.
+		[return: MarshalAs(UnmanagedType.U1)]
+		unsafe public override Boolean LoadSymbols(String ExePath, ModuleInfo[] Modules)
+		{
+			RelAddrToSym();
+			ExecutablePath = ExePath;
+
+			if ( !System.IO.File.Exists(ExecutablePath) )
+			{
+				return false;
+			}
+
+			CmdLineProcess = FCommandLineWrapper.Start("ppu-lv2-addr2line", "-f", "-C", "-e", ExecutablePath);
+			return true;
+		}
+
 		unsafe public override void UnloadSymbols()
 		{
 			释放源文件管理器(CmdLineProcess);
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		unsafe public override Boolean ResolveAddressToSymboInfo(UInt64 Address, ref String OutFileName, ref String OutFunction, ref Int32 OutLineNumber)
+		{
+			if ( CmdLineProcess == null || !CmdLineProcess->WriteLine(String.Format("0x{0:X}", Address)) )
+			{
+				return false;
+			}
+
+			return CmdLineProcess->ReadSymbol(ref OutFileName, ref OutFunction, ref OutLineNumber);
 		}
 
 		/// <summary>

@@ -30,6 +30,11 @@ namespace StandaloneSymbolParser
 		{
 		}
 
+		~SymbolParser()
+		{
+			Dispose(false);
+		}
+
 		private void __Dispose()
 		{
 		}

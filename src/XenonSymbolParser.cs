@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
+using static StandaloneSymbolParser.DbgHelp;
 
 namespace StandaloneSymbolParser
 {
@@ -25,6 +26,29 @@ namespace StandaloneSymbolParser
 			{
 				UnloadSymbols();
 			}
+		}
+
+		/// <summary>
+		/// Images are searched beside ExePath and in SymbolServer; a module found nowhere is left out.
+		/// </summary>
+		[return: MarshalAs(UnmanagedType.U1)]
+		unsafe public override Boolean LoadSymbols(String ExePath, ModuleInfo[] Modules)
+		{
+			String SearchPath = String.Format("{0};{1}", System.IO.Path.GetDirectoryName(ExePath), SymbolServer);
+			Boolean bLoaded = false;
+
+			foreach ( ModuleInfo Module in Modules )
+			{
+				IDiaSession* Session = IDiaSession.loadDataForExe(Module.ImageName, SearchPath);
+				if ( Session != null )
+				{
+					Session->put_loadAddress(Module.BaseOfImage);
+					SymbolSessions.Add(new ModuleSymbolSession(Session, Module));
+					bLoaded = true;
+				}
+			}
+
+			return bLoaded;
 		}
 
 		/// <summary>
