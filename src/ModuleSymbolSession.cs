@@ -25,7 +25,7 @@ namespace StandaloneSymbolParser
 			return SessionPtr != null && SessionPtr->findSymbolByVA(Address, ref OutFileName, ref OutFunction, ref OutLineNumber);
 		}
 
-		unsafe private void 卸除()
+		unsafe private void ReleaseSession()
 		{
 			if ( SessionPtr != null )
 			{
@@ -43,12 +43,12 @@ namespace StandaloneSymbolParser
 		}
 
 		/// <summary>
-		/// Releases the session and stops finalization, so 卸除 is not run a second time by a
+		/// Releases the session and stops finalization, so ReleaseSession is not run a second time by a
 		/// finalizer.
 		/// </summary>
 		private void __Dispose()
 		{
-			卸除();
+			ReleaseSession();
 			System.GC.SuppressFinalize(this);
 		}
 
@@ -60,11 +60,11 @@ namespace StandaloneSymbolParser
 			}
 			else
 			{
-				卸除();
+				ReleaseSession();
 			}
 		}
 
-		#region IDisposable 成员
+		#region IDisposable Members
 
 		
 		/// <summary>

@@ -35,7 +35,7 @@ namespace StandaloneSymbolParser
 		}
 
 		// Stops the tool; the wrapper stays for RelAddrToSym to free.
-		unsafe private static void 释放源文件管理器(FCommandLineWrapper* CmdLine)
+		unsafe private static void StopCommandLineWrapper(FCommandLineWrapper* CmdLine)
 		{
 			if ( CmdLine != null )
 			{
@@ -61,7 +61,7 @@ namespace StandaloneSymbolParser
 
 		unsafe public override void UnloadSymbols()
 		{
-			释放源文件管理器(CmdLineProcess);
+			StopCommandLineWrapper(CmdLineProcess);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
