@@ -33,15 +33,13 @@ namespace StandaloneSymbolParser
 		/// </summary>
 		public ModuleInfo(BinaryReader BinaryStream)
 		{
-			Byte[] s = null;
+			Byte[] StringBytes = null;
 
 			BaseOfImage		= BinaryStream.ReadUInt64();
 			ImageSize		= BinaryStream.ReadUInt32();
 			TimeDateStamp	= BinaryStream.ReadUInt32();
 			PdbSig			= BinaryStream.ReadUInt32();
 			PdbAge			= BinaryStream.ReadUInt32();
-			
-			s = null;
 
 			// GUID parts are read in Guid constructor order (int, short, short, 8 bytes), 16 bytes
 			// in all.
@@ -63,16 +61,16 @@ namespace StandaloneSymbolParser
 			// Each string is an Int32 byte count followed by that many bytes; a count of 0 yields
 			// an empty string.
 			ByteCount = BinaryStream.ReadInt32();
-			s = BinaryStream.ReadBytes(ByteCount);
-			ModuleName = System.Text.Encoding.UTF8.GetString(s);
+			StringBytes = BinaryStream.ReadBytes(ByteCount);
+			ModuleName = System.Text.Encoding.UTF8.GetString(StringBytes);
 			
 			ByteCount = BinaryStream.ReadInt32();
-			s = BinaryStream.ReadBytes(ByteCount);
-			ImageName = System.Text.Encoding.UTF8.GetString(s);
+			StringBytes = BinaryStream.ReadBytes(ByteCount);
+			ImageName = System.Text.Encoding.UTF8.GetString(StringBytes);
 
 			ByteCount = BinaryStream.ReadInt32();
-			s = BinaryStream.ReadBytes(ByteCount);
-			LoadedImageName = System.Text.Encoding.UTF8.GetString(s);
+			StringBytes = BinaryStream.ReadBytes(ByteCount);
+			LoadedImageName = System.Text.Encoding.UTF8.GetString(StringBytes);
 		}
 
 		public UInt64	BaseOfImage;
