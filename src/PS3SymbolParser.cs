@@ -16,8 +16,7 @@ namespace StandaloneSymbolParser
 		{
 			if ( CmdLineProcess != null )
 			{
-				FCommandLineWrapper* CmdLine = CmdLineProcess;
-				DeleteCommandLineWrapper(CmdLine);
+				DeleteCommandLineWrapper(CmdLineProcess);
 				CmdLineProcess = null;
 			}
 		}

@@ -68,13 +68,12 @@ namespace StandaloneSymbolParser
 			SymbolSessions.Clear();
 
 			//Remove all PDBs from our symbol processing pool
-			SymCleanup((Int64)this.GetHashCode());
+			SymCleanup(this.GetHashCode());
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		public override Boolean ResolveAddressToSymboInfo(UInt64 Address, ref String OutFileName, ref String OutFunction, ref Int32 OutLineNumber)
 		{
-			ModuleSymbolSession SessionForCallstackSymbol = null;
 			OutFileName = String.Empty;
 			OutFunction = String.Empty;
 			OutLineNumber = 0;
@@ -88,8 +87,7 @@ namespace StandaloneSymbolParser
 				//Only the module whose address range holds the address can resolve it
 				if ( Address > iter.ModuleInformation.BaseOfImage && Address < iter.ModuleInformation.BaseOfImage + iter.ModuleInformation.ImageSize )
 				{
-					SessionForCallstackSymbol = iter;
-					bFoundSymbol = SessionForCallstackSymbol.GetSymbolInformation(Address, ref OutFileName, ref OutFunction, ref OutLineNumber);
+					bFoundSymbol = iter.GetSymbolInformation(Address, ref OutFileName, ref OutFunction, ref OutLineNumber);
 					break;
 				}
 			}
